@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Ink;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using SigGet_V2.Models;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -57,28 +58,24 @@ namespace SigGet_V2
                         StringBuilder stringBuilder = new StringBuilder();
                         stringBuilder.AppendLine("X,Y,Pressure,Time");
 
+                        var firsttime = 0;
                         var firstdata = InkCanvas.filter.penDatas.FirstOrDefault();
                         if (firstdata!=null)
                         {
-                            var firsttime = firstdata.m_pkTime;
-                            foreach (var penData in InkCanvas.filter.penDatas)
-                            {
-                                // Rewrites the stored times in place, so a second CSV export
-                                // re-bases again; the first point then reads 0 and later points
-                                // keep their offsets only if the first point is still the
-                                // earliest.
-                                penData.m_pkTime -= firsttime;
-                            }
+                            // Times are written relative to the first point; the stored times
+                            // stay as recorded, so a later export re-bases them the same way.
+                            firsttime = firstdata.m_pkTime;
                         }
                        
-                        // Sorting by time, then X, Y and pressure gives points that share one
-                        // timestamp a fixed order, since every point from one stylus packet
-                        // carries the same Timestamp.
-                        var sortqery = (from x in InkCanvas.filter.penDatas orderby x.m_pkTime,x.m_pkX,x.m_pkY,x.m_pressure select x).ToList();
+                        // Sorting by time alone keeps points that share one timestamp (every point
+                        // from one stylus packet carries the same Timestamp) in drawing order,
+                        // since orderby is stable. The lock keeps the plug-in from adding meanwhile.
+                        List<PenData> sortqery;
+                        lock (InkCanvas.filter) sortqery = (from x in InkCanvas.filter.penDatas orderby x.m_pkTime select x).ToList();
                         foreach (PenData penData in sortqery)
                         {
-                            var txt = string.Format("{0},{1},{2},{3}", penData.m_pkX, penData.m_pkY, penData.m_pressure,
-                                penData.m_pkTime);
+                            var txt = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", penData.m_pkX, penData.m_pkY, penData.m_pressure,
+                                penData.m_pkTime - firsttime);
                             stringBuilder.AppendLine(txt);
                         }
                         File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, saveDialog.FileName),
@@ -191,7 +188,7 @@ namespace SigGet_V2.Models
                 penData.m_pkY = stylusPointCollection[i].Y;
                 penData.m_pressure = stylusPointCollection[i].PressureFactor;
 
-                penDatas.Add(penData);
+                lock (this) penDatas.Add(penData);
             }
         }
 
@@ -207,7 +204,7 @@ namespace SigGet_V2.Models
                 penData.m_pkY = stylusPointCollection[i].Y;
                 penData.m_pressure = stylusPointCollection[i].PressureFactor;
 
-                penDatas.Add(penData);
+                lock (this) penDatas.Add(penData);
             }
         }
 
@@ -223,7 +220,7 @@ namespace SigGet_V2.Models
                 penData.m_pkY = stylusPointCollection[i].Y;
                 penData.m_pressure = stylusPointCollection[i].PressureFactor;
 
-                penDatas.Add(penData);
+                lock (this) penDatas.Add(penData);
             }
         }
 
