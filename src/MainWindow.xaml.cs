@@ -14,11 +14,7 @@ using SigGet_V2.Models;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows.Input.StylusPlugIns;
-using StrokeCollection = System.Windows.Ink.StrokeCollection;
-using Stroke = System.Windows.Ink.Stroke;
 using Point = System.Windows.Point;
-using Pen = System.Windows.Media.Pen;
-using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace SigGet_V2
 {
